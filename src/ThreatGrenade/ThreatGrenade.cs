@@ -1,0 +1,24 @@
+using FistVR;
+
+namespace ThreatGrenade { 
+ /// <summary>
+ /// Inherits all PinnedGrenade behaviour; the empty Unity hooks add nothing.
+ /// </summary>
+ public class ThreatGrenade : PinnedGrenade
+    {
+        public ThreatGrenade() : base()
+        {
+        }
+
+
+        void Start()
+        {
+
+        }
+
+
+        void Update()
+        {
+        }
+    }
+}
