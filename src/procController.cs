@@ -88,8 +88,8 @@ public class procController : MonoBehaviour
 
     void spawningSequence()
     { 
-        // Rooms built here are never shuffled entries other than the third one, so the chain
-        // repeats that room.
+        // roomsSpawned counts the chain rooms, so it indexes the next shuffled room, wrapping round.
+        nextSpawningRoom = shuffledList[roomsSpawned % shuffledList.Count];
         room3 = Instantiate(nextSpawningRoom, nextRoom.exitVector, nextRoom.exitDoor.rotation);
         procRoom newScript = room3.GetComponent(typeof(procRoom)) as procRoom;
         // Assigned straight after Instantiate, before the new room's Start runs, so its furniture
@@ -109,12 +109,15 @@ public class procController : MonoBehaviour
         var startingScript = startingArea.GetComponent<procRoom>();
         
         
-        // Each room is placed at the previous room's exit, facing the exit door's rotation.
-        room1 = Instantiate(mostRecentRoom, startingScript.exitVector, startingScript.exitDoor.rotation);
+        // Each room is placed at the previous room's exit, facing the exit door's rotation. The door
+        // is read, as exitVector is only set by that room's Start, which has not run yet.
+        room1 = Instantiate(mostRecentRoom, startingScript.exitDoor.position, startingScript.exitDoor.rotation);
         currentRoom = room1.GetComponent<procRoom>();
+        currentRoom.dontPlaceStuffHere = environmentSetting.RoomTypes[roomSet].furniture;
 
-        room2 = Instantiate(subSequentRoom, currentRoom.exitVector, currentRoom.exitDoor.rotation);
+        room2 = Instantiate(subSequentRoom, currentRoom.exitDoor.position, currentRoom.exitDoor.rotation);
         nextRoom = room2.GetComponent<procRoom>();
+        nextRoom.dontPlaceStuffHere = environmentSetting.RoomTypes[roomSet].furniture;
 
         
     }

@@ -41,8 +41,7 @@ public class procRoom : MonoBehaviour
         // Read from the door each Start, overwriting any inspector value.
         exitVector = exitDoor.position;
 
-        // Rooms built by buttonPressed have no dictionary set in code and stay unfurnished unless
-        // one is assigned on the prefab.
+        // A room with no dictionary stays bare.
         if (dontPlaceStuffHere != null)
         {
             foreach (var spawnPoint in FurniturePlaces)
@@ -53,8 +52,8 @@ public class procRoom : MonoBehaviour
                 var percentSpawns = dontPlaceStuffHere.furnitureTypes[type].SpawningObjects;
                 int index = UnityEngine.Random.Range(0, percentSpawns.Count);
                 spawnPoint.pickedItem = percentSpawns[index];
-                // Keeps the world pose while parenting under the spawn point.
-                Instantiate(spawnPoint.pickedItem, spawnPoint.transform, true);
+                // Puts the item's local pose under the spawn point, so it stands at the spawn point.
+                Instantiate(spawnPoint.pickedItem, spawnPoint.transform, false);
 
             }
                         

@@ -133,7 +133,7 @@ namespace GaldaTo
 
             
             //border stuff
-            if (chipExposed && !isSosigDead && target != null && this.m_hand != null)
+            if (chipExposed && target != null && target.S.BodyState != Sosig.SosigBodyState.Dead && this.m_hand != null)
             {
                 border.SetActive(true);
                 borderOn = true;
@@ -338,9 +338,7 @@ namespace GaldaTo
                 if (timer < .6)
                 {
                     timer += Time.deltaTime;
-                    // Upper bound is exclusive, so this digit shuffles only 0 to 8 while the
-                    // others use 0 to 9.
-                    int rand0 = UnityEngine.Random.Range(0, 9);
+                    int rand0 = UnityEngine.Random.Range(0, 10);
                     // A repeated roll is nudged by one so the shown digit always changes between
                     // steps.
                     if (num0 == rand0 && num0 < 9)
