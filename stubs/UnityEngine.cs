@@ -538,13 +538,13 @@ namespace UnityEngine
         public GameObject gameObject;
     }
 
+    /// <summary>
+    /// No device plays here; SM.Played shows what would have sounded.
+    /// </summary>
     public class AudioSource
     {
-        public bool isPlaying = true;
-
         public void Stop()
         {
-            isPlaying = false;
         }
     }
 
