@@ -140,6 +140,9 @@ public class KnifeTests
         Assert.Equal(1, sosig.E.IFFCode);
         Run(0.5f);
         Assert.Equal(0, sosig.E.IFFCode);
+        // A second press while the knife stays in the ally hacks nothing.
+        hand.Input.TouchpadDown = true;
+        Run(3f);
         var names = sosig.gameObject.GetComponentsInChildren(typeof(Text)).Select(text => ((Text)text).text).ToList();
         Assert.Equal(2, names.Count);
         Assert.Single(names.Distinct());
@@ -221,6 +224,11 @@ public class KnifeTests
         sosig.m_isStunned = true;
         sosig.m_assaultPoint = far;
         EngineLoop.Step();
+        Assert.True(sosig.m_assaultPoint == far);
+        // Walls on every side: the ally keeps its point and the frame still ends.
+        wall.GetComponent<BoxCollider>().size = new Vector3(10f, 10f, 100f);
+        sosig.m_isStunned = false;
+        Assert.True(System.Threading.Tasks.Task.Run(() => EngineLoop.Step()).Wait(5000));
         Assert.True(sosig.m_assaultPoint == far);
     }
 

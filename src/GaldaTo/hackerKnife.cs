@@ -80,7 +80,8 @@ namespace GaldaTo
             
 
             // Dead and friendly state are sampled once per stab, so a sosig that dies while
-            // stabbed is still caught by the border check, which reads BodyState directly.
+            // stabbed is still caught by the border and interruption checks, which read BodyState
+            // directly.
             if (!sosigChecked && target != null) 
             {
             
@@ -157,7 +158,7 @@ namespace GaldaTo
                
                 isHacking = true;
             }
-            else if (isHacking && isSosigDead && target != null && this.m_hand != null && chipExposed && !this.m_hand.Input.TouchpadPressed)
+            else if (isHacking && !isSosigDead && target != null && this.m_hand != null && chipExposed && !this.m_hand.Input.TouchpadPressed)
             {
                 // hackingNoise is set whenever isHacking becomes true, so it is non-null here.
                 hackingNoise.Source.Stop();
@@ -167,7 +168,7 @@ namespace GaldaTo
                 
                 isHacking = false;
             }
-            else if (isHacking && (target == null || this.m_hand == null || !chipExposed || isSosigDead))
+            else if (isHacking && (target == null || this.m_hand == null || !chipExposed || target.S.BodyState == Sosig.SosigBodyState.Dead))
             {
                 hackingNoise.Source.Stop();
                 SM.PlayCoreSound(FVRPooledAudioType.Generic, hackingInterrupted, transform.position);
@@ -203,10 +204,11 @@ namespace GaldaTo
                             if (Vector3.Distance(GM.CurrentPlayerBody.Head.position, ally.m_assaultPoint) > 6.0f)
                             {
                                 var isColliding = true;
+                                int tries = 0;
                                 // Retries until a point is found with no Environment geometry
-                                // between the head and it; with walls on every side this can loop
-                                // without end.
-                                while (isColliding)
+                                // between the head and it; with walls on every side the ally keeps
+                                // its point after ten tries, and a later frame tries again.
+                                while (isColliding && tries++ < 10)
                                 { 
                                     float tempOut = (UnityEngine.Random.Range(0,2) * 2 - 1) * UnityEngine.Random.Range(1.5f,3f);
                                     float tempOutPut = (UnityEngine.Random.Range(0,2) * 2 - 1) * UnityEngine.Random.Range(1.5f, 3f);
@@ -275,8 +277,10 @@ namespace GaldaTo
             StartCoroutine("numberShuffle");
             yield return new WaitForSeconds(hackTime);
             
-            // Moves the sosig onto IFF 0, the same team the friendly check looks for.
+            // Moves the sosig onto IFF 0, the same team the friendly check looks for; the knife
+            // still in it must not hack it again.
             temp.IFFCode = 0;
+            sosigIsFriendly = true;
             EmotionalConnection(nameplate);
             healHackedSosig(target);
             
