@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 using OtherLoader;
-using Logger = UnityEngine.Logger;
 using UnityEngine;
 
 

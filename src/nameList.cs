@@ -1,4 +1,3 @@
-using Logger = UnityEngine.Logger;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;

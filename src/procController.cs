@@ -1,5 +1,4 @@
 using System;
-using Logger = UnityEngine.Logger;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;

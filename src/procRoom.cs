@@ -1,7 +1,6 @@
 using System;
 using OtherLoader;
 using UnityEngine.Serialization;
-using Logger = UnityEngine.Logger;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;

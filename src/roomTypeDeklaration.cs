@@ -1,4 +1,3 @@
-using Logger = UnityEngine.Logger;
 using System.Collections.Generic;
 using OtherLoader;
 using UnityEngine;

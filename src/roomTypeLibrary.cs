@@ -1,5 +1,4 @@
 using FistVR;
-using Logger = UnityEngine.Logger;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -556,10 +556,6 @@ namespace UnityEngine
         }
     }
 
-    public class Logger
-    {
-    }
-
     public class HeaderAttribute : Attribute
     {
         public HeaderAttribute(string header)

@@ -1,6 +1,5 @@
 using System.Collections;
 using System;
-using Logger = UnityEngine.Logger;
 using System.Collections.Generic;
 using FistVR;
 using UnityEngine;
