@@ -53,7 +53,7 @@ public class procController : MonoBehaviour
         subSequentRoom = shuffledList[1];
         nextSpawningRoom = shuffledList[2];
 
-        buttonPressed();
+        spawnStartingRooms();
     }
 
     /// <summary>
@@ -78,7 +78,7 @@ public class procController : MonoBehaviour
     void Update()
     {
         
-        // currentRoom is assigned in Start by buttonPressed, before the first Update.
+        // currentRoom is assigned in Start by spawnStartingRooms, before the first Update.
         if (currentRoom.hasPlayerEntered )
         {
             spawningSequence();
@@ -90,7 +90,7 @@ public class procController : MonoBehaviour
         // roomsSpawned counts the chain rooms, so it indexes the next shuffled room, wrapping round.
         nextSpawningRoom = shuffledList[roomsSpawned % shuffledList.Count];
         room3 = Instantiate(nextSpawningRoom, nextRoom.exitVector, nextRoom.exitDoor.rotation);
-        procRoom newScript = room3.GetComponent(typeof(procRoom)) as procRoom;
+        procRoom newScript = room3.GetComponent<procRoom>();
         // Assigned straight after Instantiate, before the new room's Start runs, so its furniture
         // is placed.
         newScript.dontPlaceStuffHere = environmentSetting.RoomTypes[roomSet].furniture;
@@ -102,7 +102,7 @@ public class procController : MonoBehaviour
         nextRoom = room2.GetComponent<procRoom>();
     }
     
-    void buttonPressed()
+    void spawnStartingRooms()
     { 
         var startingArea = Instantiate(startingRoom, startingPoint.position, Quaternion.identity);
         var startingScript = startingArea.GetComponent<procRoom>();

@@ -48,9 +48,9 @@ public class procRoom : MonoBehaviour
                 // The enum value is used as a list index, so furnitureTypes must be ordered Couch,
                 // Table, Chair, Cabinet.
                 int type = (int)spawnPoint.TypeOfFurniture;
-                var percentSpawns = dontPlaceStuffHere.furnitureTypes[type].SpawningObjects;
-                int index = UnityEngine.Random.Range(0, percentSpawns.Count);
-                spawnPoint.pickedItem = percentSpawns[index];
+                var spawningObjects = dontPlaceStuffHere.furnitureTypes[type].SpawningObjects;
+                int index = UnityEngine.Random.Range(0, spawningObjects.Count);
+                spawnPoint.pickedItem = spawningObjects[index];
                 // Puts the item's local pose under the spawn point, so it stands at the spawn point.
                 Instantiate(spawnPoint.pickedItem, spawnPoint.transform, false);
 
