@@ -46,7 +46,6 @@ namespace GaldaTo
         private bool isSosigDead = false;
         public bool sosigIsFriendly = false;
         private bool sosigChecked = false;
-        private Vector3 lastplayerposition;
 
         //TNH Refrences
         [HideInInspector]
@@ -209,19 +208,19 @@ namespace GaldaTo
                                 // its point after ten tries, and a later frame tries again.
                                 while (isColliding && tries++ < 10)
                                 { 
-                                    float tempOut = (UnityEngine.Random.Range(0,2) * 2 - 1) * UnityEngine.Random.Range(1.5f,3f);
-                                    float tempOutPut = (UnityEngine.Random.Range(0,2) * 2 - 1) * UnityEngine.Random.Range(1.5f, 3f);
+                                    float offsetX = (UnityEngine.Random.Range(0,2) * 2 - 1) * UnityEngine.Random.Range(1.5f,3f);
+                                    float offsetZ = (UnityEngine.Random.Range(0,2) * 2 - 1) * UnityEngine.Random.Range(1.5f, 3f);
 
-                                    Vector3 tempRange = new Vector3(GM.CurrentPlayerBody.Head.position.x + tempOut,
+                                    Vector3 point = new Vector3(GM.CurrentPlayerBody.Head.position.x + offsetX,
                                         GM.CurrentPlayerBody.Head.position.y,
-                                        GM.CurrentPlayerBody.Head.position.z + tempOutPut);
+                                        GM.CurrentPlayerBody.Head.position.z + offsetZ);
 
                                     // Linecast returns true when it hits, so a hit means another
                                     // random point is tried.
-                                    isColliding = Physics.Linecast(GM.CurrentPlayerBody.Head.position, tempRange,Mask);
+                                    isColliding = Physics.Linecast(GM.CurrentPlayerBody.Head.position, point,Mask);
                                     
                                     if(!isColliding){
-                                        ally.CommandAssaultPoint(tempRange);
+                                        ally.CommandAssaultPoint(point);
                                     }
 
                                 }
@@ -272,13 +271,13 @@ namespace GaldaTo
         IEnumerator hackering()
         {
             // Captured before waiting; target itself is read again after the wait.
-            AIEntity temp = target.S.E;
+            AIEntity entity = target.S.E;
             StartCoroutine("numberShuffle");
             yield return new WaitForSeconds(hackTime);
             
             // Moves the sosig onto IFF 0, the same team the friendly check looks for; the knife
             // still in it must not hack it again.
-            temp.IFFCode = 0;
+            entity.IFFCode = 0;
             sosigIsFriendly = true;
             EmotionalConnection(nameplate);
             healHackedSosig(target);
@@ -470,19 +469,16 @@ namespace GaldaTo
         public void EmotionalConnection(GameObject nameBox)
         {
             // Needs at least one name, or indexing fails.
-            var tempName = UnityEngine.Random.Range(0, nameList.names.Count);
-            string displayedName = nameList.names[tempName];
+            var nameIndex = UnityEngine.Random.Range(0, nameList.names.Count);
+            string displayedName = nameList.names[nameIndex];
             
             
             // Parented to the sosig's root so the nameplate moves with it; every Text child gets
             // the same name.
             var display = Instantiate(nameBox, target.transform.root);
-            Component[] things = display.GetComponentsInChildren(typeof(Text));
-            foreach (var thing in things)
+            foreach (Text text in display.GetComponentsInChildren(typeof(Text)))
             {
-                var temp = (Text)thing;
-
-                temp.text = displayedName;
+                text.text = displayedName;
             }
         }
 
