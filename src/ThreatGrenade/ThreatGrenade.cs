@@ -6,11 +6,6 @@ namespace ThreatGrenade {
  /// </summary>
  public class ThreatGrenade : PinnedGrenade
     {
-        public ThreatGrenade() : base()
-        {
-        }
-
-
         void Start()
         {
 
