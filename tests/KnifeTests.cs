@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 4 to 7: the example's knife, held by a hand whose input changes while frames run.
+/// The example's knife, held by a hand whose input changes while frames run.
 /// </summary>
 public class KnifeTests
 {
@@ -248,7 +248,7 @@ public class KnifeTests
 }
 
 /// <summary>
-/// Job 8: the game creates a ThreatGrenade from its prefab and runs its frames.
+/// The game creates a ThreatGrenade from its prefab and runs its frames.
 /// </summary>
 public class ThreatGrenadeTests
 {

@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Jobs 1 to 3: the room chain, as procController and procRoom build it in the example's scene.
+/// The room chain, as procController and procRoom build it in the example's scene.
 /// </summary>
 public class RoomTests
 {
