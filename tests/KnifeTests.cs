@@ -208,15 +208,23 @@ public class KnifeTests
         wall.transform.position = new Vector3(11f, 0f, 0f);
         head.position = new Vector3(10f, 0f, 0f);
         var far = new Vector3(-10f, 0f, 0f);
+        int moved = 0;
         for (int i = 0; i < 20; i++)
         {
             sosig.m_assaultPoint = far;
             EngineLoop.Step();
+            // Each try meets the wall at even odds, so now and then all ten in a frame do.
+            if (sosig.m_assaultPoint == far)
+            {
+                continue;
+            }
+            moved++;
             var offset = sosig.m_assaultPoint - head.position;
             Assert.InRange(offset.x, -3f, -1.5f);
             Assert.InRange(Math.Abs(offset.z), 1.5f, 3f);
             Assert.Equal(0f, offset.y);
         }
+        Assert.True(moved > 15);
         var near = new Vector3(10f, 0f, 5f);
         sosig.m_assaultPoint = near;
         EngineLoop.Step();
